@@ -133,6 +133,7 @@ namespace AttendProLite.Managers
             command.Parameters.Add(new SQLiteParameter("machine_id", machineId));
             command.CommandText = commandString;
             int rowsEffected = command.ExecuteNonQuery();
+            isSuccess = rowsEffected > 0;
             command.Dispose();
             conn.Close();
             conn.Dispose();

@@ -27,6 +27,29 @@ namespace AttendProLite.Services
 
     }
 
+    struct TalvivioLectureAttandaceData
+    {
+        public TalvivioLectureAttendance attendance { get; set; }
+    }
+
+    struct TalvivioLectureAttendance
+    {
+        public int lecture_id { get; set; }
+        public bool is_biometric { get; set; }
+        public int schedule_id { get; set; }
+        public List<TalvivioStudentAttendanceAttribute> student_attendances_attributes { get; set; }
+    }
+
+    struct TalvivioStudentAttendanceAttribute
+    {
+        public bool is_biometric { get; set; }
+        public int s_id { get; set; }
+        public int student_id { get; set; }
+        public bool is_absent { get; set; }
+        public bool on_leave { get; set; }
+        public String notes { get; set; }
+    }
+
     struct TalvivioPunch
     {
         public int sid { get; set; }
