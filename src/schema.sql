@@ -45,7 +45,7 @@ CREATE TABLE Punches (
 );
 
 CREATE TABLE Schedules (
-    id INTEGER PRIMARY KEY,
+    id INTEGER,
     schedulable_type TEXT,
     schedulable_id INTEGER,
     schedule_name TEXT,

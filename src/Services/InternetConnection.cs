@@ -13,7 +13,7 @@ namespace AttendProLite.Services{
             try
             {
                 using (WebClient client = new WebClient())
-                using (client.OpenRead("http://google.com/generate_204"))
+                using (client.OpenRead(System.Configuration.ConfigurationManager.AppSettings["InternetCheckAddress"]))
                     return true;
             }
             catch

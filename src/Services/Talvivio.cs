@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Linq;
 using System.Text;
 using AttendProLite.Models;
@@ -23,7 +24,7 @@ namespace AttendProLite.Services
         {
             HttpClient client = new HttpClient();
             //Production
-            client.BaseAddress = new Uri("https://www.backend.example/api/v5/");
+            client.BaseAddress = new Uri(ConfigurationManager.AppSettings["TalvivioBaseAddress"]);
             client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
             client.DefaultRequestHeaders.Add("Cache-Control", "no-cache, no-store, must-revalidate");
             client.DefaultRequestHeaders.Add("Pragma", "no-cache");
@@ -52,7 +53,7 @@ namespace AttendProLite.Services
                 HttpContent content = new FormUrlEncodedContent(values);
 
                 //Talvivio Backend Link
-                using (HttpResponseMessage response = client.PostAsync("https://www.backend.example/api/v5/auth_user", content).Result)
+                using (HttpResponseMessage response = client.PostAsync(ConfigurationManager.AppSettings["TalvivioBaseAddress"] + "auth_user", content).Result)
                 {
                     using (HttpContent httpContent = response.Content)
                     {
@@ -91,7 +92,7 @@ namespace AttendProLite.Services
             using (HttpClient client = new HttpClient())
             {
                 client.DefaultRequestHeaders.Add("Authorization", setting.authToken);
-                using (HttpResponseMessage response = client.GetAsync("https://www.backend.example/api/v5/admins/branches").Result)
+                using (HttpResponseMessage response = client.GetAsync(ConfigurationManager.AppSettings["TalvivioBaseAddress"] + "admins/branches").Result)
                 {
                     if (response.IsSuccessStatusCode)
                     {
@@ -154,9 +155,13 @@ namespace AttendProLite.Services
                             student.Id = Convert.ToInt32(scheduleStudent["id"]);
                             student.BiometricId = scheduleStudent["s_id"].ToString() == "" ? 0 : Convert.ToInt32(scheduleStudent["s_id"]);
                             var exam_results_id = scheduleStudent["exam_results_id"];
-                            if (schedule.SchedulableType == "lecture")
+                            if (schedule.SchedulableType == "Lecture")
                             {
                                 student.ExamResultId = 0;
+                            }
+                            else
+                            {
+                                student.ExamResultId = Convert.ToInt32(exam_results_id);
                             }
                             student.OnLeave = Boolean.Parse(scheduleStudent["on_leave"].ToString());
                             var remark = scheduleStudent["remark"];
@@ -277,7 +282,7 @@ namespace AttendProLite.Services
             HttpContent httpContent = new StringContent(postString, Encoding.UTF8, "application/json");
             try
             {
-                client.PostAsync(url, httpContent);
+                client.PostAsync(url, httpContent).Wait();
                 marked = true;
             }
             catch
@@ -326,7 +331,7 @@ namespace AttendProLite.Services
             HttpContent httpContent = new StringContent(postString, Encoding.UTF8, "application/json");
             try
             {
-                client.PostAsync(url, httpContent);
+                client.PostAsync(url, httpContent).Wait();
                 marked = true;
             }
             catch
