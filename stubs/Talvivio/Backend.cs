@@ -4,11 +4,11 @@
 // timetable, the current version) and changed by what is posted. It prints a line a request.
 // Start: mono TalvivioStub.exe PORT [DATAFILE]
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Security.Cryptography;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -22,7 +22,6 @@ namespace TalvivioStub
         public readonly JObject Data;
         public readonly JArray Schedules = new JArray();
         public readonly JArray Punches = new JArray();
-        private readonly HashSet<string> tokens = new HashSet<string>();
         private HttpListener listener;
 
         public Backend(string dataFile)
@@ -90,15 +89,14 @@ namespace TalvivioStub
                 // System.Web's parser is left out: under Mono it swaps the process's configuration.
                 var form = text.Split('&').Select(pair => pair.Split(new[] { '=' }, 2)).Where(pair => pair.Length == 2)
                     .ToDictionary(pair => Uri.UnescapeDataString(pair[0]), pair => Uri.UnescapeDataString(pair[1].Replace('+', ' ')));
-                if (!Data["users"].Any(u => form.TryGetValue("email", out string email) && (string)u["email"] == email
-                    && form.TryGetValue("password", out string password) && (string)u["password"] == password))
+                JToken user = Data["users"].FirstOrDefault(u => form.TryGetValue("email", out string email) && (string)u["email"] == email
+                    && form.TryGetValue("password", out string password) && (string)u["password"] == password);
+                if (user == null)
                 {
                     body = Errors("Invalid email or password");
                     return 401;
                 }
-                string token = Guid.NewGuid().ToString("N");
-                tokens.Add(token);
-                body = new JObject { ["auth_token"] = token };
+                body = new JObject { ["auth_token"] = Token(user) };
                 return 200;
             }
             if (path == "GET versions")
@@ -107,8 +105,8 @@ namespace TalvivioStub
                 return 200;
             }
             // GetBranches sends the token bare, the other calls as Bearer.
-            string token1 = Regex.Replace(request.Headers["Authorization"] ?? "", "^Bearer ", "");
-            if (!tokens.Contains(token1))
+            string token = Regex.Replace(request.Headers["Authorization"] ?? "", "^Bearer ", "");
+            if (!Data["users"].Any(u => Token(u) == token))
             {
                 body = Errors("Not authorized");
                 return 401;
@@ -162,6 +160,18 @@ namespace TalvivioStub
             }
             body = Errors("Not found");
             return 404;
+        }
+
+        /// <summary>
+        /// A user's token is made from its email and password, so it outlasts a restart.
+        /// </summary>
+        private static string Token(JToken user)
+        {
+            using (SHA256 sha = SHA256.Create())
+            {
+                byte[] hash = sha.ComputeHash(Encoding.UTF8.GetBytes(user["email"] + "\n" + user["password"]));
+                return BitConverter.ToString(hash).Replace("-", "").ToLowerInvariant();
+            }
         }
 
         private JToken Person(int branch, int biometricId)
