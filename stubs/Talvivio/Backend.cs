@@ -89,8 +89,9 @@ namespace TalvivioStub
                 // System.Web's parser is left out: under Mono it swaps the process's configuration.
                 var form = text.Split('&').Select(pair => pair.Split(new[] { '=' }, 2)).Where(pair => pair.Length == 2)
                     .ToDictionary(pair => Uri.UnescapeDataString(pair[0]), pair => Uri.UnescapeDataString(pair[1].Replace('+', ' ')));
-                JToken user = Data["users"].FirstOrDefault(u => form.TryGetValue("email", out string email) && (string)u["email"] == email
-                    && form.TryGetValue("password", out string password) && (string)u["password"] == password);
+                form.TryGetValue("email", out string email);
+                form.TryGetValue("password", out string password);
+                JToken user = Data["users"].FirstOrDefault(u => (string)u["email"] == email && (string)u["password"] == password);
                 if (user == null)
                 {
                     body = Errors("Invalid email or password");

@@ -23,12 +23,13 @@ namespace AttendProLite.Tests
         internal Setting Login()
         {
             User user = new Talvivio().Authenticate(new User { Email = "office@school.example", Password = "attend-office" });
-            Setting setting = new SettingManager().GetSetting();
+            var settingManager = new SettingManager();
+            Setting setting = settingManager.GetSetting();
             setting.authToken = user.AuthToken;
             setting.branchId = 1;
             setting.branchName = "Main Campus";
             setting.saveScheduleAfter = 15;
-            new SettingManager().UpdateSetting(setting);
+            settingManager.UpdateSetting(setting);
             return setting;
         }
 
