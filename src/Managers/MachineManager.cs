@@ -273,6 +273,10 @@ namespace AttendProLite.Managers
                     ips.Add(dataReader["ip"].ToString());
                 }
             }
+            dataReader.Dispose();
+            cmd.Dispose();
+            conn.Close();
+            conn.Dispose();
             return ips;
         }
         /// <summary>

@@ -82,8 +82,8 @@ namespace AttendProLite.Managers
             foreach (Person person in people)
             {
                 string sql = string.Format("Insert into People (biometric_id) Values(@person_biometric_id);");
-                // This adds a parameter on every pass, so the collection keeps growing. The
-                // command binds the first entry with this name.
+                // The command is reused, so each pass binds its own value to a cleared collection.
+                command.Parameters.Clear();
                 command.Parameters.Add(new SQLiteParameter("person_biometric_id", person.BiometricId));
                 command.CommandText = sql;
                 var sqlite_response = command.ExecuteNonQuery();
@@ -139,8 +139,8 @@ namespace AttendProLite.Managers
                 foreach (Person person in peopleInfos)
                 {
                     string sql = string.Format("UPDATE people SET name=@name, identifiable_type=@identifiable_type, identifiable_id=@identifiable_id WHERE biometric_id=@biometric_id;", person.Name, person.BiometricId);
-                    // AddWithValue appends on every pass and is not cleared, so the repeated names
-                    // pile up across rows in the same command.
+                    // The command is reused, so each row binds its own values to a cleared collection.
+                    command.Parameters.Clear();
                     command.Parameters.AddWithValue("@name", person.Name);
                     command.Parameters.AddWithValue("@biometric_id", person.BiometricId);
                     command.Parameters.AddWithValue("@identifiable_type", person.IdentifyableType);

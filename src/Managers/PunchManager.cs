@@ -31,7 +31,7 @@ namespace AttendProLite.Managers
 
                 using (SQLiteCommand cmd = new SQLiteCommand(strSelect, conn))
                 {
-                    SQLiteDataReader reader = cmd.ExecuteReader();
+                    using SQLiteDataReader reader = cmd.ExecuteReader();
 
                     Punch item = null;
                     if (reader.HasRows)
@@ -75,7 +75,7 @@ namespace AttendProLite.Managers
                     cmd.Parameters.Add(new SQLiteParameter("@punched_at", date.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture)));
                     cmd.Parameters.Add(new SQLiteParameter("@person_type", personType.Trim().ToLower()));
                     cmd.Parameters.Add(new SQLiteParameter("@search_text", searchText.Trim().ToLower()));
-                    SQLiteDataReader reader = cmd.ExecuteReader();
+                    using SQLiteDataReader reader = cmd.ExecuteReader();
 
                     Punch item = null;
                     if (reader.HasRows)
@@ -119,7 +119,7 @@ namespace AttendProLite.Managers
             using (SQLiteConnection conn = new SQLiteConnection(connectionString))
             {
                 conn.Open();
-                SQLiteCommand cmd = new SQLiteCommand(conn);
+                using SQLiteCommand cmd = new SQLiteCommand(conn);
 
                 // A bare is_valid_punch is true only for non-zero values. Rows that are still
                 // unclassified (NULL) or INVALID (0) are never uploaded.
@@ -127,7 +127,7 @@ namespace AttendProLite.Managers
 
                 cmd.CommandText = strSelect;
 
-                SQLiteDataReader reader = cmd.ExecuteReader();
+                using SQLiteDataReader reader = cmd.ExecuteReader();
 
                 Punch item = null;
                 if (reader.HasRows)
@@ -159,14 +159,14 @@ namespace AttendProLite.Managers
             using (SQLiteConnection conn = new SQLiteConnection(connectionString))
             {
                 conn.Open();
-                SQLiteCommand cmd = new SQLiteCommand(conn);
+                using SQLiteCommand cmd = new SQLiteCommand(conn);
                 // DATE() on both sides matches every punch on the calendar day of date, whatever
                 // its time.
                 string strSelect = String.Format($"SELECT * FROM Punches WHERE DATE(punched_at)=DATE(@punched_at) AND is_valid_punch AND NOT is_synchronized;");
                 cmd.Parameters.Add(new SQLiteParameter("punched_at", date.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture)));
                 cmd.CommandText = strSelect;
 
-                SQLiteDataReader reader = cmd.ExecuteReader();
+                using SQLiteDataReader reader = cmd.ExecuteReader();
 
                 Punch item = null;
                 if (reader.HasRows)
@@ -236,7 +236,7 @@ namespace AttendProLite.Managers
             using (SQLiteConnection conn = new SQLiteConnection(connectionString))
             {
                 conn.Open();
-                SQLiteCommand cmd = new SQLiteCommand(conn);
+                using SQLiteCommand cmd = new SQLiteCommand(conn);
                 SQLiteTransaction trans = conn.BeginTransaction();
                 foreach (AttendProLite.Models.Punch punch in punches)
                 {
@@ -268,7 +268,7 @@ namespace AttendProLite.Managers
 
                 using (SQLiteCommand cmd = new SQLiteCommand(strSelect, conn))
                 {
-                    SQLiteDataReader reader = cmd.ExecuteReader();
+                    using SQLiteDataReader reader = cmd.ExecuteReader();
 
                     Punch item = null;
                     if (reader.HasRows)
@@ -306,7 +306,7 @@ namespace AttendProLite.Managers
             using (SQLiteConnection conn = new SQLiteConnection(connectionString))
             {
                 conn.Open();
-                SQLiteCommand cmd = new SQLiteCommand(conn);
+                using SQLiteCommand cmd = new SQLiteCommand(conn);
                 SQLiteTransaction trans = conn.BeginTransaction();
                 String strUpdate = "";
                 // This UPDATE writes back the same values, so it changes nothing. It is used only
@@ -396,7 +396,7 @@ namespace AttendProLite.Managers
             using (SQLiteConnection conn = new SQLiteConnection(connectionString))
             {
                 conn.Open();
-                SQLiteCommand cmd = new SQLiteCommand(conn);
+                using SQLiteCommand cmd = new SQLiteCommand(conn);
                 SQLiteTransaction trans = conn.BeginTransaction();
                 String strSelect = "";
 

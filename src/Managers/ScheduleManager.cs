@@ -48,7 +48,7 @@ namespace AttendProLite.Managers
 
             List<ScheduleStudent> scheduleStudents = new List<ScheduleStudent>();
 
-            SQLiteConnection conn = new SQLiteConnection(connectionString);
+            using SQLiteConnection conn = new SQLiteConnection(connectionString);
             conn.Open();
 
             SQLiteCommand command = new SQLiteCommand(conn);
@@ -82,6 +82,8 @@ namespace AttendProLite.Managers
             }
 
             // schedule students
+            reader.Dispose();
+            command.Dispose();
             sql = string.Format("SELECT * FROM schedule_students WHERE schedule_id={0};",id);
             command = new SQLiteCommand (sql, conn);
             reader = command.ExecuteReader ();
@@ -100,6 +102,7 @@ namespace AttendProLite.Managers
             schedule.ScheduleStudents = scheduleStudents;
 
             // Disposing 
+            reader.Dispose();
             command.Dispose();
             conn.Close();
             conn.Dispose();
@@ -267,6 +270,7 @@ namespace AttendProLite.Managers
 
             // delete schedules
             sql = string.Format("DELETE FROM schedules WHERE DATE(schedule_date)=DATE(@schedule_date);");
+            command.Parameters.Clear();
             command.Parameters.Add(new SQLiteParameter("@schedule_date", scheduleDate.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)));
             command.CommandText = sql;
             command.ExecuteNonQuery();
@@ -288,17 +292,20 @@ namespace AttendProLite.Managers
         {
             bool result = false;
             string sql;
-            SQLiteConnection conn = new SQLiteConnection(connectionString);
+            // Disposed on every way out, so a failed insert rolls back and closes the connection.
+            using SQLiteConnection conn = new SQLiteConnection(connectionString);
             conn.Open();
 
-            SQLiteCommand command = new SQLiteCommand(conn);
-            SQLiteTransaction transaction = conn.BeginTransaction();
+            using SQLiteCommand command = new SQLiteCommand(conn);
+            using SQLiteTransaction transaction = conn.BeginTransaction();
 
             foreach (Schedule schedule in schedules)
             {
                 // Schedule
                 sql = string.Format("INSERT INTO schedules (id, schedulable_type, schedulable_id, schedule_name, schedule_date, start_time, end_time, is_marked, is_cancelled, status) VALUES (@id, @schedulable_type, @schedulable_id, @schedule_name, @schedule_date, @start_time, @end_time, @is_marked, @is_cancelled, @status );");
 
+                // The command is reused, so each row binds its own values to a cleared collection.
+                command.Parameters.Clear();
                 command.Parameters.Add(new SQLiteParameter("id", Convert.ToInt32(schedule.Id)));
                 command.Parameters.Add(new SQLiteParameter("schedulable_type", schedule.SchedulableType));
                 command.Parameters.Add(new SQLiteParameter("schedulable_id", schedule.SchedulableId));
@@ -322,6 +329,7 @@ namespace AttendProLite.Managers
                 {
                     sql = string.Format("INSERT INTO schedule_students (id, biometric_id, schedule_id, is_present, exam_results_id, on_leave, remark) VALUES (@id, @biometric_id, @schedule_id, @is_present, @exam_results_id, @on_leave, @remark);");
 
+                    command.Parameters.Clear();
                     command.Parameters.Add(new SQLiteParameter("id", scheduleStudent.Id));
                     command.Parameters.Add(new SQLiteParameter("biometric_id", scheduleStudent.BiometricId));
                     // The student's own ScheduleId is written, not schedule.Id of the enclosing

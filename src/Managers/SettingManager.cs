@@ -23,11 +23,12 @@ namespace AttendProLite.Managers
             // Reading
             string sql = String.Format("SELECT * FROM Settings LIMIT 1;");
 
-            SQLiteConnection conn = new SQLiteConnection(connectionString);
+            // Disposed on every way out, a failed conversion included.
+            using SQLiteConnection conn = new SQLiteConnection(connectionString);
             conn.Open();
 
-            SQLiteCommand command = new SQLiteCommand(sql, conn);
-            SQLiteDataReader reader = command.ExecuteReader();
+            using SQLiteCommand command = new SQLiteCommand(sql, conn);
+            using SQLiteDataReader reader = command.ExecuteReader();
 
             if (reader.HasRows)
             {
@@ -48,6 +49,7 @@ namespace AttendProLite.Managers
             }
 
             // Disposing 
+            reader.Dispose();
             command.Dispose();
             conn.Close();
             conn.Dispose();
