@@ -26,6 +26,7 @@ namespace AttendProLite.Services{
             {
                 CZKEM czkem = new CZKEMClass();
                 isConnected = czkem.Connect_Net(machine.IpAddress, machine.Port);
+                czkem.Disconnect();
             }
             return isConnected;
         }
@@ -39,7 +40,7 @@ namespace AttendProLite.Services{
             bool isPinging = false;
             try
             {
-                System.Net.NetworkInformation.Ping ping = new System.Net.NetworkInformation.Ping();
+                using System.Net.NetworkInformation.Ping ping = new System.Net.NetworkInformation.Ping();
                 System.Net.NetworkInformation.PingReply result = ping.Send(machine.IpAddress);
                 if (result.Status == System.Net.NetworkInformation.IPStatus.Success)
                 {
@@ -116,6 +117,7 @@ namespace AttendProLite.Services{
                 }
             }
             czkem.EnableDevice(iDwMachineNumber, true);
+            czkem.Disconnect();
             if (invalidIds.Any())
             {
                 System.Windows.Forms.MessageBox.Show("Invalid Biomertic Ids \n" + string.Join(", ", invalidIds.Distinct()));
@@ -152,6 +154,7 @@ namespace AttendProLite.Services{
                 people.Add(person);
             }
             czkem.EnableDevice(iDwMachineNumber, true);
+            czkem.Disconnect();
             return people;
         }
 
@@ -217,6 +220,7 @@ namespace AttendProLite.Services{
                 }
             }
             czkem.EnableDevice(iDWMachineNumber, true);
+            czkem.Disconnect();
             if (invalidIds.Any())
             {
                 System.Windows.Forms.MessageBox.Show("Invalid Biometric Ids \n" + string.Join(", ", invalidIds.Distinct()));
@@ -226,7 +230,7 @@ namespace AttendProLite.Services{
 
         /// <summary>
         /// Unlike the TFT path, nothing here catches an invalid timestamp. One bad record throws
-        /// out of the method and leaves the device disabled.
+        /// out of the method, after the device is enabled again.
         /// </summary>
         public List<Punch> GetBNWPunches(Machine machine)
         {
@@ -251,16 +255,23 @@ namespace AttendProLite.Services{
             conn = czkem.Connect_Net(machine.IpAddress, machine.Port);
             czkem.EnableDevice(iDWMachineNumber, false);
             czkem.ReadGeneralLogData(iDWMachineNumber);
-            while (czkem.GetGeneralExtLogData(iDWMachineNumber, ref dwEnrollNumber, ref dwVerifyMode,
-                            ref dwInOutMode, ref iYear, ref iMonth, ref iDay, ref iHour, ref iMinute,
-                            ref iSecond, ref dwWorkCode, ref dwReserved))
+            try
             {
-                Punch punch = new Punch();
-                punch.BiometricId = dwEnrollNumber;
-                punch.PunchedAt = new DateTime(iYear, iMonth, iDay, iHour, iMinute, iSecond, DateTimeKind.Local);
-                punches.Add(punch);
+                while (czkem.GetGeneralExtLogData(iDWMachineNumber, ref dwEnrollNumber, ref dwVerifyMode,
+                                ref dwInOutMode, ref iYear, ref iMonth, ref iDay, ref iHour, ref iMinute,
+                                ref iSecond, ref dwWorkCode, ref dwReserved))
+                {
+                    Punch punch = new Punch();
+                    punch.BiometricId = dwEnrollNumber;
+                    punch.PunchedAt = new DateTime(iYear, iMonth, iDay, iHour, iMinute, iSecond, DateTimeKind.Local);
+                    punches.Add(punch);
+                }
             }
-            czkem.EnableDevice(iDWMachineNumber, true);
+            finally
+            {
+                czkem.EnableDevice(iDWMachineNumber, true);
+                czkem.Disconnect();
+            }
             return punches;
         }
 
@@ -285,6 +296,7 @@ namespace AttendProLite.Services{
                 machineManager.UpdatePunchesClearedAt(machine);
             }
             czkem.EnableDevice(iDWMachineNumber, true);
+            czkem.Disconnect();
             return isCleared;
         }
 
@@ -312,6 +324,7 @@ namespace AttendProLite.Services{
             {
                 machineType = "BNW";
             }
+            czkem.Disconnect();
             return machineType;
         }
     }

@@ -5,6 +5,8 @@
 //   type TFT                          the terminal's type, TFT or BNW
 //   user <id>                         an enrolled id (a TFT id is a string)
 //   punch <id> yyyy-MM-dd HH:mm:ss    one record of the punch log
+//   disabled                          the terminal is disabled, from EnableDevice(false) until
+//                                     EnableDevice(true)
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -16,6 +18,7 @@ namespace zkemkeeper
     public interface CZKEM
     {
         bool Connect_Net(string IPAdd, int Portl);
+        void Disconnect();
         bool EnableDevice(int dwMachineNumber, bool bFlag);
         bool ReadAllUserID(int dwMachineNumber);
         bool SSR_GetAllUserInfo(int dwMachineNumber, out string dwEnrollNumber, out string Name, out string Password, out int Privilege, out bool Enabled);
@@ -47,9 +50,16 @@ namespace zkemkeeper
             return file != null;
         }
 
+        public void Disconnect()
+        {
+            file = null;
+        }
+
         public bool EnableDevice(int dwMachineNumber, bool bFlag)
         {
-            return file != null;
+            if (file == null) return false;
+            File.WriteAllLines(file, File.ReadAllLines(file).Where(l => l != "disabled").Concat(bFlag ? new string[0] : new[] { "disabled" }));
+            return true;
         }
 
         public bool ReadAllUserID(int dwMachineNumber)

@@ -37,12 +37,18 @@ namespace AttendProLite.Tests
         }
 
         [Fact]
-        public void CopyingPunchesThrowsForATerminalThatIsNotConnected()
+        public void CopyingPunchesThrowsForATerminalThatIsNotConnectedOrHasABadRecord()
         {
             AddTerminal("127.0.0.2", "TFT", "punch 7 2026-12-01 08:00:00");
             File.Delete(TerminalFile("127.0.0.2"));
             var error = Assert.Throws<InvalidOperationException>(() => new PunchManager().CopyPunchesFromAllMachines());
             Assert.Contains("127.0.0.2", error.Message);
+
+            // A black-and-white terminal's record with no valid date throws, and the terminal is
+            // enabled again.
+            File.WriteAllLines(TerminalFile("127.0.0.2"), new[] { "type BNW", "punch 7 2026-13-01 08:00:00" });
+            Assert.Throws<ArgumentOutOfRangeException>(() => new PunchManager().CopyPunchesFromAllMachines());
+            Assert.Equal(new[] { "type BNW", "punch 7 2026-13-01 08:00:00" }, File.ReadAllLines(TerminalFile("127.0.0.2")));
         }
 
         [Fact]
