@@ -189,7 +189,7 @@ namespace AttendProLite
                     return;
                 }
                 MessageBox.Show(scheduleManager.MarkScheduleAttendance(schedule)
-                    ? "Attendance of " + schedule.ScheduleName + " is marked." : "Attendance of " + schedule.ScheduleName + " is not marked: no student is present.", "Mark Attendance");
+                    ? "Attendance of " + schedule.ScheduleName + " is marked." : "Attendance of " + schedule.ScheduleName + " is not marked: no student is present, or the backend refused it.", "Mark Attendance");
             });
         }
 

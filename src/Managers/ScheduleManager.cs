@@ -376,7 +376,8 @@ namespace AttendProLite.Managers
 
         /// <summary>
         /// Decides each student's presence from biometric punches up to a cutoff and uploads the
-        /// schedule to the service. Returns false when nothing is uploaded.
+        /// schedule to the service. Returns false when nothing is uploaded or the service refuses
+        /// it.
         /// </summary>
         public bool MarkScheduleAttendance(Schedule schedule)
         {

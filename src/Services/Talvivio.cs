@@ -122,12 +122,12 @@ namespace AttendProLite.Services
         {
             List<Schedule> schedules = new List<Schedule>();
             Schedule schedule = null;
-            HttpClient client = GetHttpClient(setting);
+            using HttpClient client = GetHttpClient(setting);
             string url = @"attendpro/branches/" + setting.branchId.ToString()
                 + "/schedules?date=" + dateTime.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
             try
             {
-                HttpResponseMessage response = client.GetAsync(url).Result;
+                using HttpResponseMessage response = client.GetAsync(url).Result;
                 if (response.IsSuccessStatusCode)
                 {
                     string result = JsonConvert.DeserializeObject(response.Content.ReadAsStringAsync().Result).ToString();
@@ -173,15 +173,17 @@ namespace AttendProLite.Services
                     }
                 }
             }
-            catch (WebException)
+            catch (AggregateException e) when (e.InnerException is HttpRequestException)
             {
                 MessageBox.Show("No internet available");
+                throw;
             }
             catch (Exception e)
             {
 
                 Console.WriteLine("Talvivio#GetSchedules");
                 Console.WriteLine(e.Message);
+                throw;
             }
             return schedules;
         }
@@ -196,7 +198,7 @@ namespace AttendProLite.Services
         {
             List<Person> list = new List<Person>();
             Person _person = null;
-            HttpClient client = GetHttpClient(setting);
+            using HttpClient client = GetHttpClient(setting);
             string url = @"attendpro/branches/" + setting.branchId.ToString()
                 + "/biometric_identities?";
             foreach (Person _person_ in people)
@@ -205,7 +207,7 @@ namespace AttendProLite.Services
             }
             try
             {
-                HttpResponseMessage response = client.GetAsync(url).Result;
+                using HttpResponseMessage response = client.GetAsync(url).Result;
                 if (response.IsSuccessStatusCode)
                 {
                     string result = JsonConvert.DeserializeObject(response.Content.ReadAsStringAsync().Result).ToString();
@@ -226,6 +228,7 @@ namespace AttendProLite.Services
             {
 
                 Console.WriteLine("ERROR: {0}", e.Message);
+                throw;
             }
             return list;
         }
@@ -253,7 +256,7 @@ namespace AttendProLite.Services
         public Boolean MarkLectureAttendance(Schedule schedule, Setting setting)
         {
             Boolean marked = false;
-            HttpClient client = GetHttpClient(setting);
+            using HttpClient client = GetHttpClient(setting);
             string url = @"attendpro/branches/" + setting.branchId.ToString()
                 + "/attendances";
             var timeConverter = new Newtonsoft.Json.Converters.IsoDateTimeConverter();
@@ -282,8 +285,8 @@ namespace AttendProLite.Services
             HttpContent httpContent = new StringContent(postString, Encoding.UTF8, "application/json");
             try
             {
-                client.PostAsync(url, httpContent).Wait();
-                marked = true;
+                using HttpResponseMessage response = client.PostAsync(url, httpContent).Result;
+                marked = response.IsSuccessStatusCode;
             }
             catch
             {
@@ -301,7 +304,7 @@ namespace AttendProLite.Services
         private Boolean MarkExamAttendance(Schedule schedule, Setting setting)
         {
             Boolean marked = false;
-            HttpClient client = GetHttpClient(setting);
+            using HttpClient client = GetHttpClient(setting);
             string url = @"attendpro/branches/" + setting.branchId.ToString()
                 + "/exams";
             var timeConverter = new Newtonsoft.Json.Converters.IsoDateTimeConverter();
@@ -331,8 +334,8 @@ namespace AttendProLite.Services
             HttpContent httpContent = new StringContent(postString, Encoding.UTF8, "application/json");
             try
             {
-                client.PostAsync(url, httpContent).Wait();
-                marked = true;
+                using HttpResponseMessage response = client.PostAsync(url, httpContent).Result;
+                marked = response.IsSuccessStatusCode;
             }
             catch
             {
@@ -350,7 +353,7 @@ namespace AttendProLite.Services
         public List<Punch> PostPunches(List<Punch> punches, Setting setting)
         {
             List<Punch> punches_ = new List<Punch>();
-            HttpClient client = GetHttpClient(setting);
+            using HttpClient client = GetHttpClient(setting);
             string url = @"attendpro/branches/" + setting.branchId.ToString()
                 + "/punches";
             var timeConverter = new Newtonsoft.Json.Converters.IsoDateTimeConverter();
@@ -375,7 +378,7 @@ namespace AttendProLite.Services
                 HttpContent httpContent = new StringContent(postString, Encoding.UTF8, "application/json");
                 try
                 {
-                    HttpResponseMessage response = client.PostAsync(url, httpContent).Result;
+                    using HttpResponseMessage response = client.PostAsync(url, httpContent).Result;
                     if (response.IsSuccessStatusCode)
                     {
                         string result = JsonConvert.DeserializeObject(response.Content.ReadAsStringAsync().Result).ToString();

@@ -52,6 +52,10 @@ namespace AttendProLite.Tests
             Schedule lecture = Downloaded(Day, 0);
             Assert.False(manager.IsValidTimeToMarkAttendance(new Schedule { StartTime = DateTime.Now.AddMinutes(-14) }));
             Assert.True(manager.IsValidTimeToMarkAttendance(lecture));
+            // An upload that the backend refuses is not marked.
+            Sql("UPDATE Settings SET auth_token = 'expired'");
+            Assert.False(manager.MarkScheduleAttendance(lecture));
+            Login();
             Assert.True(manager.MarkScheduleAttendance(lecture));
             Assert.True((bool)Backend.Schedules[0]["is_marked"]);
             Assert.Equal(new bool?[] { true, false, false }, Presence(Backend.Schedules[0]));
@@ -69,7 +73,11 @@ namespace AttendProLite.Tests
             AddTerminal("127.0.0.2", "BNW", "punch 102 2026-12-01 10:58:00");
             new PunchManager().CopyPunchesFromAllMachines();
 
-            Assert.True(manager.MarkScheduleAttendance(Downloaded(Day, 1)));
+            Schedule exam = Downloaded(Day, 1);
+            Sql("UPDATE Settings SET auth_token = 'expired'");
+            Assert.False(manager.MarkScheduleAttendance(exam));
+            Login();
+            Assert.True(manager.MarkScheduleAttendance(exam));
             Assert.True((bool)Backend.Schedules[1]["is_marked"]);
             Assert.Equal(new bool?[] { false, true }, Presence(Backend.Schedules[1]));
         }
