@@ -211,7 +211,7 @@ namespace AttendProLite.Managers
         /// </summary>
         public void Synchronize(List<AttendProLite.Models.Punch> punches)
         {
-            Talvivio talviVioService = new Talvivio();
+            Talvivio talvivio = new Talvivio();
             Utility utility = new Utility();
             SettingManager settingManager = new SettingManager();
             AttendProLite.Models.Setting setting = settingManager.GetSetting();
@@ -219,7 +219,7 @@ namespace AttendProLite.Managers
             List<List<AttendProLite.Models.Punch>> chunks = utility.BreakIntoChunks(punches, 50);
             foreach (List<AttendProLite.Models.Punch> punchChunk in chunks)
             {
-                List<AttendProLite.Models.Punch> synchronizedPunches = talviVioService.PostPunches(punchChunk, setting);
+                List<AttendProLite.Models.Punch> synchronizedPunches = talvivio.PostPunches(punchChunk, setting);
                 MarkSynchronized(synchronizedPunches);
             }
 
@@ -240,11 +240,11 @@ namespace AttendProLite.Managers
                 SQLiteTransaction trans = conn.BeginTransaction();
                 foreach (AttendProLite.Models.Punch punch in punches)
                 {
-                    String strInsert = String.Format($"Update Punches SET is_synchronized=1, synchronized_at=@synchronized_at WHERE biometric_id=@biometric_id AND punched_at=@punched_at");
+                    String strUpdate = String.Format($"Update Punches SET is_synchronized=1, synchronized_at=@synchronized_at WHERE biometric_id=@biometric_id AND punched_at=@punched_at");
                     cmd.Parameters.Add(new SQLiteParameter("@synchronized_at", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture)));
                     cmd.Parameters.Add(new SQLiteParameter("@biometric_id", punch.BiometricId));
                     cmd.Parameters.Add(new SQLiteParameter("@punched_at", punch.PunchedAt.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture)));
-                    cmd.CommandText = strInsert;
+                    cmd.CommandText = strUpdate;
                     cmd.ExecuteNonQuery();
                 }
                 trans.Commit();
@@ -308,12 +308,12 @@ namespace AttendProLite.Managers
                 conn.Open();
                 using SQLiteCommand cmd = new SQLiteCommand(conn);
                 SQLiteTransaction trans = conn.BeginTransaction();
-                String strUpdate = "";
+                String sql = "";
                 // This UPDATE writes back the same values, so it changes nothing. It is used only
                 // for its affected-row count. A count of 0 means no row has this person and
                 // timestamp yet, so the punch is queued for insert.
-                strUpdate = String.Format($"UPDATE Punches SET biometric_id=@biometric_id, punched_at=@punched_at WHERE biometric_id=@biometric_id AND punched_at=@punched_at;");
-                cmd.CommandText = strUpdate;
+                sql = String.Format($"UPDATE Punches SET biometric_id=@biometric_id, punched_at=@punched_at WHERE biometric_id=@biometric_id AND punched_at=@punched_at;");
+                cmd.CommandText = sql;
                 foreach (Models.Punch punch in punches)
                 {
                     cmd.Parameters.Add(new SQLiteParameter("@biometric_id", punch.BiometricId));
@@ -328,8 +328,8 @@ namespace AttendProLite.Managers
 
                 // New rows leave punch_type and is_valid_punch empty. SetPunchStatus picks them up
                 // because punch_type IS NULL.
-                strUpdate = String.Format($"Insert into Punches (biometric_id, punched_at, created_at, updated_at) Values(@biometric_id, @punched_at, @created_at, @updated_at);");
-                cmd.CommandText = strUpdate;
+                sql = String.Format($"Insert into Punches (biometric_id, punched_at, created_at, updated_at) Values(@biometric_id, @punched_at, @created_at, @updated_at);");
+                cmd.CommandText = sql;
                 foreach (Models.Punch punch in insertedpunches)
                 {
                     cmd.Parameters.Add(new SQLiteParameter("@biometric_id", punch.BiometricId));
@@ -398,7 +398,7 @@ namespace AttendProLite.Managers
                 conn.Open();
                 using SQLiteCommand cmd = new SQLiteCommand(conn);
                 SQLiteTransaction trans = conn.BeginTransaction();
-                String strSelect = "";
+                String sql = "";
 
                 foreach (Models.Punch punch in punches)
                 {
@@ -411,10 +411,10 @@ namespace AttendProLite.Managers
                     // skipped, so a rejected double tap never becomes the base for the next
                     // decision. Punches on another day are ignored, so each day starts again with
                     // IN.
-                    strSelect = String.Format($"SELECT * FROM punches WHERE biometric_id = @biometric_id  AND Date(punched_at) = Date(@punched_at) AND punched_at < @punched_at AND is_valid_punch AND punch_type IS NOT NULL ORDER BY punched_at DESC LIMIT 1;");
+                    sql = String.Format($"SELECT * FROM punches WHERE biometric_id = @biometric_id  AND Date(punched_at) = Date(@punched_at) AND punched_at < @punched_at AND is_valid_punch AND punch_type IS NOT NULL ORDER BY punched_at DESC LIMIT 1;");
                     cmd.Parameters.Add(new SQLiteParameter("@biometric_id", punch.BiometricId));
                     cmd.Parameters.Add(new SQLiteParameter("@punched_at", punch.PunchedAt.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture)));
-                    cmd.CommandText = strSelect;
+                    cmd.CommandText = sql;
                     using (SQLiteDataReader reader = cmd.ExecuteReader())
                     {
                         if (reader.HasRows)
@@ -435,11 +435,11 @@ namespace AttendProLite.Managers
                     // is_valid_punch = 1.
                     punch.IsValid = (punch.PunchType.Equals("INVALID")) ? false : true;
 
-                    strSelect = String.Format($"UPDATE Punches SET punch_type= @punch_type, is_valid_punch= @punch_isvalid where id= @punch_id;");
+                    sql = String.Format($"UPDATE Punches SET punch_type= @punch_type, is_valid_punch= @punch_isvalid where id= @punch_id;");
                     cmd.Parameters.Add(new SQLiteParameter("@punch_type", punch.PunchType));
                     cmd.Parameters.Add(new SQLiteParameter("@punch_isvalid", Convert.ToInt32(punch.IsValid)));
                     cmd.Parameters.Add(new SQLiteParameter("@punch_id", punch.Id));
-                    cmd.CommandText = strSelect;
+                    cmd.CommandText = sql;
                     cmd.ExecuteNonQuery();
                 }
                 trans.Commit();

@@ -402,7 +402,7 @@ namespace AttendProLite.Managers
 
             punches = punchManager.GetAllPunchesBefore(schoolStudentBiometrics, dateTimeBetweenStartAndEndTime);
 
-            bool isAllAbsent = false;
+            bool isAnyPresent = false;
 
             // mark presence of biometrics
             foreach (ScheduleStudent scheduleStudent in schedule.ScheduleStudents)
@@ -421,10 +421,10 @@ namespace AttendProLite.Managers
                 }
             }
 
-            // check if all are absent
-            isAllAbsent = schedule.ScheduleStudents.All(student => student.IsPresent == false) ? false : true;
+            // upload only if any student is present
+            isAnyPresent = schedule.ScheduleStudents.Any(student => student.IsPresent);
 
-            if (isAllAbsent)
+            if (isAnyPresent)
             {
                 // upload to talvivio
                 result = talvivio.MarkAttendance(schedule, setting);

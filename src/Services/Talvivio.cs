@@ -57,8 +57,8 @@ namespace AttendProLite.Services
                 {
                     using (HttpContent httpContent = response.Content)
                     {
-                        string result1 = JsonConvert.DeserializeObject(httpContent.ReadAsStringAsync().Result).ToString();
-                        JObject jobject = JObject.Parse(result1);
+                        string result = JsonConvert.DeserializeObject(httpContent.ReadAsStringAsync().Result).ToString();
+                        JObject jobject = JObject.Parse(result);
                         if (response.IsSuccessStatusCode)
                         {
                             user.IsAuthenticated = true;
@@ -66,13 +66,13 @@ namespace AttendProLite.Services
                         }
                         else
                         {
-                            List<string> erros = new List<string>();
+                            List<string> errors = new List<string>();
                             foreach (var error in jobject["errors"])
                             {
                                 string element = (string)error;
-                                erros.Add(element);
+                                errors.Add(element);
                             }
-                            MessageBox.Show(string.Join("\n", erros), "Errors");
+                            MessageBox.Show(string.Join("\n", errors), "Errors");
                         }
                     }
                 }
@@ -131,9 +131,9 @@ namespace AttendProLite.Services
                 if (response.IsSuccessStatusCode)
                 {
                     string result = JsonConvert.DeserializeObject(response.Content.ReadAsStringAsync().Result).ToString();
-                    JArray jobject = JArray.Parse(result);
-                    Console.WriteLine(jobject);
-                    foreach (var _schedule in jobject)
+                    JArray jarray = JArray.Parse(result);
+                    Console.WriteLine(jarray);
+                    foreach (var _schedule in jarray)
                     {
                         List<ScheduleStudent> students = new List<ScheduleStudent>();
                         schedule = new Schedule();
@@ -201,9 +201,9 @@ namespace AttendProLite.Services
             using HttpClient client = GetHttpClient(setting);
             string url = @"attendpro/branches/" + setting.branchId.ToString()
                 + "/biometric_identities?";
-            foreach (Person _person_ in people)
+            foreach (Person requested in people)
             {
-                url = url + "biometric_ids[]=" + _person_.BiometricId.ToString() + "&";
+                url = url + "biometric_ids[]=" + requested.BiometricId.ToString() + "&";
             }
             try
             {
@@ -211,9 +211,9 @@ namespace AttendProLite.Services
                 if (response.IsSuccessStatusCode)
                 {
                     string result = JsonConvert.DeserializeObject(response.Content.ReadAsStringAsync().Result).ToString();
-                    JArray jobject = JArray.Parse(result);
-                    Console.WriteLine(jobject);
-                    foreach (var person in jobject)
+                    JArray jarray = JArray.Parse(result);
+                    Console.WriteLine(jarray);
+                    foreach (var person in jarray)
                     {
                         _person = new Person();
                         _person.Name = Convert.ToString(person["fullname"]);
@@ -352,7 +352,7 @@ namespace AttendProLite.Services
         /// <returns></returns>
         public List<Punch> PostPunches(List<Punch> punches, Setting setting)
         {
-            List<Punch> punches_ = new List<Punch>();
+            List<Punch> acceptedPunches = new List<Punch>();
             using HttpClient client = GetHttpClient(setting);
             string url = @"attendpro/branches/" + setting.branchId.ToString()
                 + "/punches";
@@ -390,7 +390,7 @@ namespace AttendProLite.Services
                             _punch.PunchType = Convert.ToString(punch["status"]);
                             _punch.PunchedAt = Convert.ToDateTime(punch["punched_at"]);
                             _punch.IsValid = Convert.ToBoolean(punch["is_valid"]);
-                            punches_.Add(_punch);
+                            acceptedPunches.Add(_punch);
                         }
                     }
                 }
@@ -400,10 +400,10 @@ namespace AttendProLite.Services
                     Console.WriteLine(e.Message);
                 }
             }
-            return punches_;
+            return acceptedPunches;
         }
 
-        public void GetUpdatedAttendpro(HttpClient client, bool val)
+        public void GetUpdatedAttendpro(HttpClient client, bool showIfUpToDate)
         {
             string url = @"versions";
             try
@@ -415,13 +415,13 @@ namespace AttendProLite.Services
                     string whatsNew = result.whats_new;
                     DateTime releasedDate = result.released_date;
                     string currentVersion = result.current_version;
-                    Version version1 = new Version(currentVersion);
-                    Version version2 = typeof(FrmSettings).Assembly.GetName().Version;
-                    int result1 = version1.CompareTo(version2);
+                    Version latestVersion = new Version(currentVersion);
+                    Version installedVersion = typeof(FrmSettings).Assembly.GetName().Version;
+                    int comparison = latestVersion.CompareTo(installedVersion);
 
-                    if (result1 > 0)
+                    if (comparison > 0)
                     {
-                        var messageBox = MessageBox.Show("The new version has arrived " + version1, "Updates", MessageBoxButtons.YesNo);
+                        var messageBox = MessageBox.Show("The new version has arrived " + latestVersion, "Updates", MessageBoxButtons.YesNo);
                         if (messageBox == DialogResult.Yes)
                         {
                             System.Console.WriteLine("version1 is greater");
@@ -431,11 +431,11 @@ namespace AttendProLite.Services
                             System.Diagnostics.Process.Start(sInfo);
                         }
                     }
-                    else if (result1 < 0)
+                    else if (comparison < 0)
                         Console.WriteLine("Current Application version is greater");
                     else
                     {
-                        if(val == true)
+                        if(showIfUpToDate == true)
                         {
                         MessageBox.Show("You have updated version");
                         }
