@@ -53,7 +53,7 @@ namespace AttendProLite.Managers
                 command.Parameters.Add(new SQLiteParameter("Created_At", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture)));
                 command.Parameters.Add(new SQLiteParameter("Updated_At", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture)));
                 command.CommandText = commandString;
-                int rowsEffected = command.ExecuteNonQuery();
+                command.ExecuteNonQuery();
                 command.Dispose();
                 conn.Close();
                 conn.Dispose();
@@ -84,7 +84,7 @@ namespace AttendProLite.Managers
                 command.Parameters.Add(new SQLiteParameter("Type", machine.Type));
                 command.Parameters.Add(new SQLiteParameter("Id", machine.Id));
                 command.CommandText = commandString;
-                int rowsEffected = command.ExecuteNonQuery();
+                command.ExecuteNonQuery();
                 command.Dispose();
                 conn.Close();
                 conn.Dispose();
@@ -102,7 +102,7 @@ namespace AttendProLite.Managers
             command.Parameters.Add(new SQLiteParameter("machine_id", machine.Id));
             command.CommandText = commandString;
             Console.WriteLine(commandString);
-            int rowsEffected = command.ExecuteNonQuery();
+            command.ExecuteNonQuery();
             command.Dispose();
             conn.Close();
             conn.Dispose();
@@ -118,7 +118,7 @@ namespace AttendProLite.Managers
             command.Parameters.Add(new SQLiteParameter("punches_cleared_at", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture)));
             command.Parameters.Add(new SQLiteParameter("machine_id", machine.Id));
             command.CommandText = commandString;
-            int rowsEffected = command.ExecuteNonQuery();
+            command.ExecuteNonQuery();
             command.Dispose();
             conn.Close();
             conn.Dispose();
@@ -218,8 +218,7 @@ namespace AttendProLite.Managers
         public bool IsAllMachinesConnected()
         {
             bool isOnline = true;
-            List<Machine> machines = new List<Machine>();
-            machines = GetAllMachines();
+            List<Machine> machines = GetAllMachines();
             // With no machines stored, the method reports false rather than treating an empty list
             // as all online.
             if(machines.Count == 0)
@@ -241,8 +240,7 @@ namespace AttendProLite.Managers
         public bool ClearAllMachinesLog()
         {
             bool isSuccess=true;
-            List<Machine> machines = new List<Machine>();
-            machines = GetAllMachines();
+            List<Machine> machines = GetAllMachines();
             Essl machineService = new Essl();
             // The loop keeps clearing the remaining machines after a failure. The result is false
             // if any one fails, and true for an empty list.
@@ -285,8 +283,7 @@ namespace AttendProLite.Managers
         public bool shouldClearPunches()
         {
             bool shouldClear = false;
-            List<Machine> machines = new List<Machine>();  
-            machines = GetAllMachines();
+            List<Machine> machines = GetAllMachines();
             foreach (var machine in machines)
             {
                // If a machine was last cleared Monday at 09:00, it becomes due just after the

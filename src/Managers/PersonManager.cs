@@ -60,7 +60,7 @@ namespace AttendProLite.Managers
             SQLiteConnection connection = new SQLiteConnection(ConnectionString);
             connection.Open();
             SQLiteCommand sqlite_cmd = new SQLiteCommand(sql, connection);
-            var sqlite_response = sqlite_cmd.ExecuteNonQuery();
+            sqlite_cmd.ExecuteNonQuery();
             sqlite_cmd.Dispose();
             connection.Close();
             connection.Dispose();
@@ -77,8 +77,7 @@ namespace AttendProLite.Managers
             SQLiteConnection connection = new SQLiteConnection(ConnectionString);
             connection.Open();
             SQLiteCommand command = new SQLiteCommand(connection);
-            SQLiteTransaction transaction;
-            transaction = connection.BeginTransaction();
+            SQLiteTransaction transaction = connection.BeginTransaction();
             foreach (Person person in people)
             {
                 string sql = string.Format("Insert into People (biometric_id) Values(@person_biometric_id);");
@@ -86,7 +85,7 @@ namespace AttendProLite.Managers
                 command.Parameters.Clear();
                 command.Parameters.Add(new SQLiteParameter("person_biometric_id", person.BiometricId));
                 command.CommandText = sql;
-                var sqlite_response = command.ExecuteNonQuery();
+                command.ExecuteNonQuery();
             }
             transaction.Commit();
             command.Dispose();
@@ -121,12 +120,10 @@ namespace AttendProLite.Managers
         {
             Talvivio talvivio = new Talvivio();
             Utility utility = new Utility();
-            List<Person> people = new List<Person>();
             List<Person> peopleInfos = new List<Person>();
             SettingManager settingManager = new SettingManager();
-            Setting setting = new Setting();
-            setting = settingManager.GetSetting();
-            people = this.GetAllPeople();
+            Setting setting = settingManager.GetSetting();
+            List<Person> people = this.GetAllPeople();
             List<List<Person>> chunks = utility.BreakIntoChunks<Person>(people, 50);
             foreach (List<Person> chunk in chunks)
             {
@@ -134,8 +131,7 @@ namespace AttendProLite.Managers
                 SQLiteConnection connection = new SQLiteConnection(ConnectionString);
                 connection.Open();
                 SQLiteCommand command = new SQLiteCommand(connection);
-                SQLiteTransaction transaction;
-                transaction = connection.BeginTransaction();
+                SQLiteTransaction transaction = connection.BeginTransaction();
                 foreach (Person person in peopleInfos)
                 {
                     string sql = string.Format("UPDATE people SET name=@name, identifiable_type=@identifiable_type, identifiable_id=@identifiable_id WHERE biometric_id=@biometric_id;", person.Name, person.BiometricId);
@@ -146,7 +142,7 @@ namespace AttendProLite.Managers
                     command.Parameters.AddWithValue("@identifiable_type", person.IdentifyableType);
                     command.Parameters.AddWithValue("@identifiable_id", person.IdentifyableId);
                     command.CommandText = sql;
-                    var sqlite_response = command.ExecuteNonQuery();
+                    command.ExecuteNonQuery();
                 }
                 transaction.Commit();
                 command.Dispose();

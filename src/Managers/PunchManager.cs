@@ -232,7 +232,6 @@ namespace AttendProLite.Managers
         /// </summary>
         public List<AttendProLite.Models.Punch> MarkSynchronized(List<AttendProLite.Models.Punch> punches)
         {
-            DateTime now = DateTime.Now;
             using (SQLiteConnection conn = new SQLiteConnection(connectionString))
             {
                 conn.Open();
@@ -260,7 +259,7 @@ namespace AttendProLite.Managers
         {
             List<Models.Punch> punches = new List<Models.Punch>();
 
-            string strSelect = String.Format($"SELECT * FROM Punches WHERE DATE(punched_at) = DATE('{dateTime.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture)}') AND punched_at < '{dateTime.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture)}' AND biometric_id IN ({String.Join(",", biometricIds.Select(x => x.ToString()).ToArray()).ToString()})  AND is_valid_punch GROUP BY biometric_id having MAX(punched_at);");
+            string strSelect = String.Format($"SELECT * FROM Punches WHERE DATE(punched_at) = DATE('{dateTime.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture)}') AND punched_at < '{dateTime.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture)}' AND biometric_id IN ({String.Join(",", biometricIds.Select(x => x.ToString()).ToArray())})  AND is_valid_punch GROUP BY biometric_id having MAX(punched_at);");
 
             using (SQLiteConnection conn = new SQLiteConnection(connectionString))
             {
@@ -352,7 +351,6 @@ namespace AttendProLite.Managers
         {
             MachineManager machineManager = new MachineManager();
             List<Models.Machine> machines = machineManager.GetAllMachines();
-            List<Models.Punch> punches = new List<Models.Punch>();
             foreach (Models.Machine machine in machines)
             {
                 InsertPunches(FetchPunchesFromMachine(machine));
@@ -390,8 +388,7 @@ namespace AttendProLite.Managers
         /// </summary>
         public void SetPunchStatus()
         {
-            List<Models.Punch> punches = new List<Models.Punch>();
-            punches = GetAllPunchesWithoutStatus();
+            List<Models.Punch> punches = GetAllPunchesWithoutStatus();
 
             using (SQLiteConnection conn = new SQLiteConnection(connectionString))
             {
@@ -433,7 +430,7 @@ namespace AttendProLite.Managers
                     punch.PunchType = CalculateInOrOut(punch, previousPunch);
                     // Only INVALID marks a punch as not valid. IN and OUT both store
                     // is_valid_punch = 1.
-                    punch.IsValid = (punch.PunchType.Equals("INVALID")) ? false : true;
+                    punch.IsValid = !punch.PunchType.Equals("INVALID");
 
                     sql = String.Format($"UPDATE Punches SET punch_type= @punch_type, is_valid_punch= @punch_isvalid where id= @punch_id;");
                     cmd.Parameters.Add(new SQLiteParameter("@punch_type", punch.PunchType));

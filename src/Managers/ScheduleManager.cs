@@ -22,15 +22,13 @@ namespace AttendProLite.Managers
         /// </summary>
         public List<Schedule> CopySchedulesFromAllTalvivio(DateTime dateTime)
         {
-            List<Schedule> schedules = new List<Schedule>();
             Talvivio talvivio = new Talvivio();
 
             SettingManager settingManager = new SettingManager();
-            Setting setting = new Setting();
-            setting = settingManager.GetSetting();
+            Setting setting = settingManager.GetSetting();
 
             // The setting carries the branch and auth token that the service call is given.
-            schedules = talvivio.GetSchedules(dateTime, setting);
+            List<Schedule> schedules = talvivio.GetSchedules(dateTime, setting);
             DeleteAllSchedulesByDate(dateTime);
             InsertSchedules(schedules);
 
@@ -306,7 +304,7 @@ namespace AttendProLite.Managers
 
                 // The command is reused, so each row binds its own values to a cleared collection.
                 command.Parameters.Clear();
-                command.Parameters.Add(new SQLiteParameter("id", Convert.ToInt32(schedule.Id)));
+                command.Parameters.Add(new SQLiteParameter("id", schedule.Id));
                 command.Parameters.Add(new SQLiteParameter("schedulable_type", schedule.SchedulableType));
                 command.Parameters.Add(new SQLiteParameter("schedulable_id", schedule.SchedulableId));
                 command.Parameters.Add(new SQLiteParameter("schedule_name", schedule.ScheduleName));
@@ -386,10 +384,8 @@ namespace AttendProLite.Managers
             Talvivio talvivio = new Talvivio();
             SettingManager settingManager = new SettingManager();
             PunchManager punchManager = new PunchManager();
-            List<Punch> punches = new List<Punch>();
 
-            Setting setting = new Setting();
-            setting = settingManager.GetSetting();
+            Setting setting = settingManager.GetSetting();
 
             // school biometric students
             int[] schoolStudentBiometrics = schedule.ScheduleStudents.Select(student => student.BiometricId).ToArray();
@@ -400,7 +396,7 @@ namespace AttendProLite.Managers
             int comparisonResult = DateTime.Compare(resultValidTime, endTimeDateTime);
             DateTime dateTimeBetweenStartAndEndTime = comparisonResult < 0 ? resultValidTime : endTimeDateTime;
 
-            punches = punchManager.GetAllPunchesBefore(schoolStudentBiometrics, dateTimeBetweenStartAndEndTime);
+            List<Punch> punches = punchManager.GetAllPunchesBefore(schoolStudentBiometrics, dateTimeBetweenStartAndEndTime);
 
             bool isAnyPresent = false;
 
@@ -417,7 +413,7 @@ namespace AttendProLite.Managers
                     // Only the first punch in the returned list counts, so presence depends on the
                     // order GetAllPunchesBefore returns. A first punch other than "IN" means not
                     // present.
-                    scheduleStudent.IsPresent = punchesByBiometric.First().PunchType == "IN" ? true : false;
+                    scheduleStudent.IsPresent = punchesByBiometric.First().PunchType == "IN";
                 }
             }
 
@@ -440,18 +436,15 @@ namespace AttendProLite.Managers
         /// </summary>
         public void MarkAutoAttendance()
         {
-            List<Schedule> schedules = new List<Schedule>();
-
             SettingManager settingManager = new SettingManager();
-            Setting setting = new Setting();
-            setting = settingManager.GetSetting();
+            Setting setting = settingManager.GetSetting();
 
             // get unmaked schedules
-            schedules = this.GetUnmakedSchedulesBefore(DateTime.Now.AddMinutes(-1 * setting.saveScheduleAfter));
+            List<Schedule> schedules = this.GetUnmakedSchedulesBefore(DateTime.Now.AddMinutes(-1 * setting.saveScheduleAfter));
 
             foreach (Schedule schedule in schedules)
             {
-                bool result = MarkScheduleAttendance(schedule);
+                MarkScheduleAttendance(schedule);
                 Thread.Sleep(2000); // delay for 2 seconds
             }
         }
@@ -465,10 +458,9 @@ namespace AttendProLite.Managers
             bool result = false;
 
             SettingManager settingManager = new SettingManager();
-            Setting setting = new Setting();
-            setting = settingManager.GetSetting();
+            Setting setting = settingManager.GetSetting();
 
-            result = DateTime.Compare(schedule.StartTime.AddSeconds(setting.saveScheduleAfter * 60), DateTime.Now) < 0 ? true : false;
+            result = DateTime.Compare(schedule.StartTime.AddSeconds(setting.saveScheduleAfter * 60), DateTime.Now) < 0;
 
             return result;
         }

@@ -82,10 +82,9 @@ namespace AttendProLite.Services{
             List<Person> people = new List<Person>();
             CZKEM czkem = new CZKEMClass();
             List<string> invalidIds = new List<string>();
-            bool conn = false;
             int iDwMachineNumber = 1;
             
-            conn = czkem.Connect_Net(machine.IpAddress, machine.Port);
+            czkem.Connect_Net(machine.IpAddress, machine.Port);
             // The device stays disabled while users are read, so the reads are not interrupted. It
             // is re-enabled below only if the loop finishes without throwing.
             czkem.EnableDevice(iDwMachineNumber, false);
@@ -133,7 +132,6 @@ namespace AttendProLite.Services{
         {
             List<Person> people = new List<Person>();
             CZKEM czkem = new CZKEMClass();
-            bool conn = false;
             int iDwMachineNumber = 1;
             int dwEnrollNumber1 = 0;
             string sName = "";
@@ -142,7 +140,7 @@ namespace AttendProLite.Services{
             
             bool bEnabled = false;
 
-            conn = czkem.Connect_Net(machine.IpAddress, machine.Port);
+            czkem.Connect_Net(machine.IpAddress, machine.Port);
             czkem.EnableDevice(iDwMachineNumber, false);
             czkem.ReadAllUserID(iDwMachineNumber);
 
@@ -182,7 +180,6 @@ namespace AttendProLite.Services{
             List<Punch> punches = new List<Punch>();
             CZKEM czkem = new CZKEMClass();
             List<string> invalidIds = new List<string>();
-            bool conn = false;
             int iDWMachineNumber = 1;
 
             string dwEnrollNumber;
@@ -197,7 +194,7 @@ namespace AttendProLite.Services{
             // Passed by ref, so the SDK overwrites this on every record. The starting value of 1
             // is only an input.
             int dwWorkCode = 1;
-            conn = czkem.Connect_Net(machine.IpAddress, machine.Port);
+            czkem.Connect_Net(machine.IpAddress, machine.Port);
             czkem.EnableDevice(iDWMachineNumber, false);
             czkem.ReadGeneralLogData(iDWMachineNumber);
 
@@ -210,7 +207,7 @@ namespace AttendProLite.Services{
                     punch.BiometricId = int.Parse(dwEnrollNumber);
                     // Device clock values are taken as local time. The DateTime constructor throws
                     // on out-of-range parts, such as month 0.
-                    punch.PunchedAt = new DateTime(iYear, iMonth, iDay, iHour, iMinute, iSecond, DateTimeKind.Local); ;
+                    punch.PunchedAt = new DateTime(iYear, iMonth, iDay, iHour, iMinute, iSecond, DateTimeKind.Local);
                     punches.Add(punch);
                 }
                 catch (Exception e)
@@ -236,7 +233,6 @@ namespace AttendProLite.Services{
         {
             List<Punch> punches = new List<Punch>();
             CZKEM czkem = new CZKEMClass();
-            bool conn = false;
             int iDWMachineNumber = 1;
 
             int dwEnrollNumber = 0;
@@ -252,7 +248,7 @@ namespace AttendProLite.Services{
             int dwWorkCode = 0;
             int dwReserved = 0;
 
-            conn = czkem.Connect_Net(machine.IpAddress, machine.Port);
+            czkem.Connect_Net(machine.IpAddress, machine.Port);
             czkem.EnableDevice(iDWMachineNumber, false);
             czkem.ReadGeneralLogData(iDWMachineNumber);
             try
@@ -283,10 +279,9 @@ namespace AttendProLite.Services{
         {
             bool isCleared = false;
             CZKEM czkem = new CZKEMClass();
-            bool conn = false;
             int iDWMachineNumber = 1;
             MachineManager machineManager = new MachineManager();
-            conn = czkem.Connect_Net(machine.IpAddress, machine.Port);
+            czkem.Connect_Net(machine.IpAddress, machine.Port);
             czkem.EnableDevice(iDWMachineNumber, false);
             isCleared = czkem.ClearGLog(iDWMachineNumber);
             if (isCleared)

@@ -40,7 +40,6 @@ namespace AttendProLite.Services
         /// <returns></returns>
         public User Authenticate(User user)
         {
-            List<Branch> branches = new List<Branch>();
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
             using (HttpClient client = new HttpClient())
             {
