@@ -42,7 +42,7 @@ namespace AttendProLite.Managers
                 SQLiteCommand command = new SQLiteCommand(conn);
                 // The timestamps are stored as invariant "yyyy-MM-dd HH:mm:ss.fff" text, which
                 // GetAllMachines reads back with Convert.ToDateTime.
-                string commandString = $"INSERT INTO Machines (ip, port, machine_type, punches_fetched_at, punches_cleared_at, created_at, updated_at) VALUES (@IP, @Port, @Type, @Punches_Fetched_At, @Punches_Cleared_At ,@Created_At, @Updated_At);";
+                string commandString = "INSERT INTO Machines (ip, port, machine_type, punches_fetched_at, punches_cleared_at, created_at, updated_at) VALUES (@IP, @Port, @Type, @Punches_Fetched_At, @Punches_Cleared_At ,@Created_At, @Updated_At);";
                 command.Parameters.Add(new SQLiteParameter("IP", machine.IpAddress));
                 command.Parameters.Add(new SQLiteParameter("Port", machine.Port));
                 command.Parameters.Add(new SQLiteParameter("Type", machine.Type));
@@ -78,7 +78,7 @@ namespace AttendProLite.Managers
                 SQLiteCommand command = new SQLiteCommand(conn);
                 // Only the address, port and type change here. The updated_at and punch timestamps
                 // keep their stored values.
-                string commandString = $"UPDATE Machines SET ip=@Ip, port=@Port, machine_type=@Type WHERE id=@Id;";
+                string commandString = "UPDATE Machines SET ip=@Ip, port=@Port, machine_type=@Type WHERE id=@Id;";
                 command.Parameters.Add(new SQLiteParameter("Ip", machine.IpAddress));
                 command.Parameters.Add(new SQLiteParameter("Port", machine.Port));
                 command.Parameters.Add(new SQLiteParameter("Type", machine.Type));
@@ -97,7 +97,7 @@ namespace AttendProLite.Managers
             conn.Open();
             SQLiteCommand command = new SQLiteCommand(conn);
             // Stamps the current time as the last fetch for this one machine.
-            string commandString = $"UPDATE Machines SET punches_fetched_at=@punched_at WHERE id=@machine_id;";
+            string commandString = "UPDATE Machines SET punches_fetched_at=@punched_at WHERE id=@machine_id;";
             command.Parameters.Add(new SQLiteParameter("punched_at", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture)));
             command.Parameters.Add(new SQLiteParameter("machine_id", machine.Id));
             command.CommandText = commandString;
@@ -114,7 +114,7 @@ namespace AttendProLite.Managers
             SQLiteCommand command = new SQLiteCommand(conn);
             // Stamps the current time as the last clearing. shouldClearPunches measures its 7-day
             // window from this value.
-            string commandString = $"UPDATE Machines SET punches_cleared_at=@punches_cleared_at Where id=@machine_id";
+            string commandString = "UPDATE Machines SET punches_cleared_at=@punches_cleared_at Where id=@machine_id";
             command.Parameters.Add(new SQLiteParameter("punches_cleared_at", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture)));
             command.Parameters.Add(new SQLiteParameter("machine_id", machine.Id));
             command.CommandText = commandString;
@@ -129,7 +129,7 @@ namespace AttendProLite.Managers
             conn.Open();
             SQLiteCommand command = new SQLiteCommand(conn);
             bool isSuccess = false;
-            string commandString = $"DELETE FROM Machines WHERE id=@machine_id;";
+            string commandString = "DELETE FROM Machines WHERE id=@machine_id;";
             command.Parameters.Add(new SQLiteParameter("machine_id", machineId));
             command.CommandText = commandString;
             int rowsEffected = command.ExecuteNonQuery();
@@ -143,7 +143,7 @@ namespace AttendProLite.Managers
         public List<Machine> GetAllMachines()
         {
             List<Machine> machines = new List<Machine>();
-            string query = $"select * from Machines";
+            string query = "select * from Machines";
             SQLiteConnection conn = new SQLiteConnection(ConnectionString);
             conn.Open();
             SQLiteCommand cmd = new SQLiteCommand(query, conn);

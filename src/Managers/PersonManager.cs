@@ -22,7 +22,7 @@ namespace AttendProLite.Managers
         public List<Person> GetAllPeople(string searchText = "", string personType = "")
         {
             List<Person> people = new List<Person>();
-            string sql = string.Format("select * from People WHERE (LOWER(COALESCE(name, '')) LIKE '%' || @name || '%' OR LOWER(COALESCE(biometric_id, '')) LIKE '%' || @biometric_id || '%') AND LOWER(COALESCE(identifiable_type, '')) LIKE '%' || @identifiable_type || '%' ORDER BY biometric_id");
+            string sql = "select * from People WHERE (LOWER(COALESCE(name, '')) LIKE '%' || @name || '%' OR LOWER(COALESCE(biometric_id, '')) LIKE '%' || @biometric_id || '%') AND LOWER(COALESCE(identifiable_type, '')) LIKE '%' || @identifiable_type || '%' ORDER BY biometric_id";
             SQLiteConnection connection = new SQLiteConnection(ConnectionString);
             connection.Open();
 
@@ -56,7 +56,7 @@ namespace AttendProLite.Managers
         public void DeleteAllPeople()
         {
 
-            string sql = string.Format("DELETE FROM People");
+            string sql = "DELETE FROM People";
             SQLiteConnection connection = new SQLiteConnection(ConnectionString);
             connection.Open();
             SQLiteCommand sqlite_cmd = new SQLiteCommand(sql, connection);
@@ -80,7 +80,7 @@ namespace AttendProLite.Managers
             SQLiteTransaction transaction = connection.BeginTransaction();
             foreach (Person person in people)
             {
-                string sql = string.Format("Insert into People (biometric_id) Values(@person_biometric_id);");
+                string sql = "Insert into People (biometric_id) Values(@person_biometric_id);";
                 // The command is reused, so each pass binds its own value to a cleared collection.
                 command.Parameters.Clear();
                 command.Parameters.Add(new SQLiteParameter("person_biometric_id", person.BiometricId));
@@ -134,7 +134,7 @@ namespace AttendProLite.Managers
                 SQLiteTransaction transaction = connection.BeginTransaction();
                 foreach (Person person in peopleInfos)
                 {
-                    string sql = string.Format("UPDATE people SET name=@name, identifiable_type=@identifiable_type, identifiable_id=@identifiable_id WHERE biometric_id=@biometric_id;", person.Name, person.BiometricId);
+                    string sql = "UPDATE people SET name=@name, identifiable_type=@identifiable_type, identifiable_id=@identifiable_id WHERE biometric_id=@biometric_id;";
                     // The command is reused, so each row binds its own values to a cleared collection.
                     command.Parameters.Clear();
                     command.Parameters.AddWithValue("@name", person.Name);

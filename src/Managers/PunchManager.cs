@@ -23,7 +23,7 @@ namespace AttendProLite.Managers
         public List<Models.Punch> GetAllPunchesWithoutStatus()
         {
             List<Models.Punch> punches = new List<Models.Punch>();
-            string strSelect = String.Format($"SELECT * FROM Punches WHERE punch_type IS NULL ORDER BY punched_at ASC;");
+            string strSelect = "SELECT * FROM Punches WHERE punch_type IS NULL ORDER BY punched_at ASC;";
 
             using (SQLiteConnection conn = new SQLiteConnection(connectionString))
             {
@@ -62,7 +62,7 @@ namespace AttendProLite.Managers
         {
             List<Models.Punch> punches = new List<Models.Punch>();
             //************************************ Selecting Records Base on Search *************************************
-            string strSelect = String.Format($"SELECT Punches.*, People.name, People.identifiable_type FROM Punches LEFT OUTER JOIN People ON Punches.biometric_id = People.biometric_id WHERE DATE(punched_at)=DATE(@punched_at) AND is_valid_punch IS NOT NULL AND LOWER(COALESCE(People.identifiable_type, '')) LIKE '%' || @person_type || '%' AND (LOWER(COALESCE(People.name, '')) LIKE '%' || @search_text || '%' OR LOWER(COALESCE(Punches.biometric_id, '')) LIKE '%' || @search_text || '%' ) ORDER BY punched_at DESC; ");
+            string strSelect = "SELECT Punches.*, People.name, People.identifiable_type FROM Punches LEFT OUTER JOIN People ON Punches.biometric_id = People.biometric_id WHERE DATE(punched_at)=DATE(@punched_at) AND is_valid_punch IS NOT NULL AND LOWER(COALESCE(People.identifiable_type, '')) LIKE '%' || @person_type || '%' AND (LOWER(COALESCE(People.name, '')) LIKE '%' || @search_text || '%' OR LOWER(COALESCE(Punches.biometric_id, '')) LIKE '%' || @search_text || '%' ) ORDER BY punched_at DESC; ";
 
             using (SQLiteConnection conn = new SQLiteConnection(connectionString))
             {
@@ -123,7 +123,7 @@ namespace AttendProLite.Managers
 
                 // A bare is_valid_punch is true only for non-zero values. Rows that are still
                 // unclassified (NULL) or INVALID (0) are never uploaded.
-                string strSelect = String.Format($"SELECT * FROM Punches WHERE is_valid_punch AND NOT is_synchronized;");
+                string strSelect = "SELECT * FROM Punches WHERE is_valid_punch AND NOT is_synchronized;";
 
                 cmd.CommandText = strSelect;
 
@@ -162,7 +162,7 @@ namespace AttendProLite.Managers
                 using SQLiteCommand cmd = new SQLiteCommand(conn);
                 // DATE() on both sides matches every punch on the calendar day of date, whatever
                 // its time.
-                string strSelect = String.Format($"SELECT * FROM Punches WHERE DATE(punched_at)=DATE(@punched_at) AND is_valid_punch AND NOT is_synchronized;");
+                string strSelect = "SELECT * FROM Punches WHERE DATE(punched_at)=DATE(@punched_at) AND is_valid_punch AND NOT is_synchronized;";
                 cmd.Parameters.Add(new SQLiteParameter("punched_at", date.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture)));
                 cmd.CommandText = strSelect;
 
@@ -239,7 +239,7 @@ namespace AttendProLite.Managers
                 SQLiteTransaction trans = conn.BeginTransaction();
                 foreach (AttendProLite.Models.Punch punch in punches)
                 {
-                    String strUpdate = String.Format($"Update Punches SET is_synchronized=1, synchronized_at=@synchronized_at WHERE biometric_id=@biometric_id AND punched_at=@punched_at");
+                    String strUpdate = "Update Punches SET is_synchronized=1, synchronized_at=@synchronized_at WHERE biometric_id=@biometric_id AND punched_at=@punched_at";
                     cmd.Parameters.Add(new SQLiteParameter("@synchronized_at", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture)));
                     cmd.Parameters.Add(new SQLiteParameter("@biometric_id", punch.BiometricId));
                     cmd.Parameters.Add(new SQLiteParameter("@punched_at", punch.PunchedAt.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture)));
@@ -259,7 +259,7 @@ namespace AttendProLite.Managers
         {
             List<Models.Punch> punches = new List<Models.Punch>();
 
-            string strSelect = String.Format($"SELECT * FROM Punches WHERE DATE(punched_at) = DATE('{dateTime.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture)}') AND punched_at < '{dateTime.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture)}' AND biometric_id IN ({String.Join(",", biometricIds.Select(x => x.ToString()).ToArray())})  AND is_valid_punch GROUP BY biometric_id having MAX(punched_at);");
+            string strSelect = $"SELECT * FROM Punches WHERE DATE(punched_at) = DATE('{dateTime.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture)}') AND punched_at < '{dateTime.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture)}' AND biometric_id IN ({String.Join(",", biometricIds.Select(x => x.ToString()).ToArray())})  AND is_valid_punch GROUP BY biometric_id having MAX(punched_at);";
 
             using (SQLiteConnection conn = new SQLiteConnection(connectionString))
             {
@@ -311,7 +311,7 @@ namespace AttendProLite.Managers
                 // This UPDATE writes back the same values, so it changes nothing. It is used only
                 // for its affected-row count. A count of 0 means no row has this person and
                 // timestamp yet, so the punch is queued for insert.
-                sql = String.Format($"UPDATE Punches SET biometric_id=@biometric_id, punched_at=@punched_at WHERE biometric_id=@biometric_id AND punched_at=@punched_at;");
+                sql = "UPDATE Punches SET biometric_id=@biometric_id, punched_at=@punched_at WHERE biometric_id=@biometric_id AND punched_at=@punched_at;";
                 cmd.CommandText = sql;
                 foreach (Models.Punch punch in punches)
                 {
@@ -327,7 +327,7 @@ namespace AttendProLite.Managers
 
                 // New rows leave punch_type and is_valid_punch empty. SetPunchStatus picks them up
                 // because punch_type IS NULL.
-                sql = String.Format($"Insert into Punches (biometric_id, punched_at, created_at, updated_at) Values(@biometric_id, @punched_at, @created_at, @updated_at);");
+                sql = "Insert into Punches (biometric_id, punched_at, created_at, updated_at) Values(@biometric_id, @punched_at, @created_at, @updated_at);";
                 cmd.CommandText = sql;
                 foreach (Models.Punch punch in insertedpunches)
                 {
@@ -408,7 +408,7 @@ namespace AttendProLite.Managers
                     // skipped, so a rejected double tap never becomes the base for the next
                     // decision. Punches on another day are ignored, so each day starts again with
                     // IN.
-                    sql = String.Format($"SELECT * FROM punches WHERE biometric_id = @biometric_id  AND Date(punched_at) = Date(@punched_at) AND punched_at < @punched_at AND is_valid_punch AND punch_type IS NOT NULL ORDER BY punched_at DESC LIMIT 1;");
+                    sql = "SELECT * FROM punches WHERE biometric_id = @biometric_id  AND Date(punched_at) = Date(@punched_at) AND punched_at < @punched_at AND is_valid_punch AND punch_type IS NOT NULL ORDER BY punched_at DESC LIMIT 1;";
                     cmd.Parameters.Add(new SQLiteParameter("@biometric_id", punch.BiometricId));
                     cmd.Parameters.Add(new SQLiteParameter("@punched_at", punch.PunchedAt.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture)));
                     cmd.CommandText = sql;
@@ -432,7 +432,7 @@ namespace AttendProLite.Managers
                     // is_valid_punch = 1.
                     punch.IsValid = !punch.PunchType.Equals("INVALID");
 
-                    sql = String.Format($"UPDATE Punches SET punch_type= @punch_type, is_valid_punch= @punch_isvalid where id= @punch_id;");
+                    sql = "UPDATE Punches SET punch_type= @punch_type, is_valid_punch= @punch_isvalid where id= @punch_id;";
                     cmd.Parameters.Add(new SQLiteParameter("@punch_type", punch.PunchType));
                     cmd.Parameters.Add(new SQLiteParameter("@punch_isvalid", Convert.ToInt32(punch.IsValid)));
                     cmd.Parameters.Add(new SQLiteParameter("@punch_id", punch.Id));

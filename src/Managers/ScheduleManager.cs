@@ -52,7 +52,7 @@ namespace AttendProLite.Managers
             SQLiteCommand command = new SQLiteCommand(conn);
 
             // Reading
-            string sql = string.Format("SELECT * FROM Schedules WHERE id= @Id LIMIT 1;");
+            string sql = "SELECT * FROM Schedules WHERE id= @Id LIMIT 1;";
 
             command.Parameters.Add(new SQLiteParameter("@Id", id));
 
@@ -122,7 +122,7 @@ namespace AttendProLite.Managers
             SQLiteCommand command = new SQLiteCommand(conn);
 
             // Reading
-            string sql = string.Format("SELECT * FROM Schedules WHERE DATE(schedule_date)=DATE(@schedule_date) ORDER BY start_time ASC;");
+            string sql = "SELECT * FROM Schedules WHERE DATE(schedule_date)=DATE(@schedule_date) ORDER BY start_time ASC;";
 
             command.Parameters.Add(new SQLiteParameter("@schedule_date", dateTime.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture)));
             command.CommandText = sql;
@@ -172,7 +172,7 @@ namespace AttendProLite.Managers
             SQLiteCommand command = new SQLiteCommand(conn);
 
             // Reading
-            string sql = string.Format("SELECT * FROM Schedules WHERE DATE(schedule_date)=DATE(@schedule_date) AND start_time < @time AND NOT is_marked ORDER BY start_time ASC;");
+            string sql = "SELECT * FROM Schedules WHERE DATE(schedule_date)=DATE(@schedule_date) AND start_time < @time AND NOT is_marked ORDER BY start_time ASC;";
 
             // Both parameters get the same full timestamp. DATE() keeps only the day for the
             // first, and the second is compared as text against start_time.
@@ -209,7 +209,7 @@ namespace AttendProLite.Managers
                 List<ScheduleStudent> scheduleStudents = new List<ScheduleStudent>();
                 command = new SQLiteCommand(conn);
 
-                sql = string.Format("SELECT * FROM schedule_students WHERE schedule_id=@schedule_id;");
+                sql = "SELECT * FROM schedule_students WHERE schedule_id=@schedule_id;";
 
                 command.Parameters.Add(new SQLiteParameter("@schedule_id", schedule.Id));
 
@@ -259,7 +259,7 @@ namespace AttendProLite.Managers
             SQLiteTransaction transaction = conn.BeginTransaction();
 
             // delete schedules students
-            sql = string.Format("DELETE FROM schedule_students WHERE schedule_id IN (SELECT id FROM schedules WHERE DATE(schedule_date)=DATE(@schedule_date));");
+            sql = "DELETE FROM schedule_students WHERE schedule_id IN (SELECT id FROM schedules WHERE DATE(schedule_date)=DATE(@schedule_date));";
             // Only "yyyy-MM-dd" is bound here. DATE() on the stored value gives the same form for
             // the comparison.
             command.Parameters.Add(new SQLiteParameter("@schedule_date", scheduleDate.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)));
@@ -267,7 +267,7 @@ namespace AttendProLite.Managers
             command.ExecuteNonQuery();
 
             // delete schedules
-            sql = string.Format("DELETE FROM schedules WHERE DATE(schedule_date)=DATE(@schedule_date);");
+            sql = "DELETE FROM schedules WHERE DATE(schedule_date)=DATE(@schedule_date);";
             command.Parameters.Clear();
             command.Parameters.Add(new SQLiteParameter("@schedule_date", scheduleDate.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)));
             command.CommandText = sql;
@@ -300,7 +300,7 @@ namespace AttendProLite.Managers
             foreach (Schedule schedule in schedules)
             {
                 // Schedule
-                sql = string.Format("INSERT INTO schedules (id, schedulable_type, schedulable_id, schedule_name, schedule_date, start_time, end_time, is_marked, is_cancelled, status) VALUES (@id, @schedulable_type, @schedulable_id, @schedule_name, @schedule_date, @start_time, @end_time, @is_marked, @is_cancelled, @status );");
+                sql = "INSERT INTO schedules (id, schedulable_type, schedulable_id, schedule_name, schedule_date, start_time, end_time, is_marked, is_cancelled, status) VALUES (@id, @schedulable_type, @schedulable_id, @schedule_name, @schedule_date, @start_time, @end_time, @is_marked, @is_cancelled, @status );";
 
                 // The command is reused, so each row binds its own values to a cleared collection.
                 command.Parameters.Clear();
@@ -325,7 +325,7 @@ namespace AttendProLite.Managers
                 // Schedule Student
                 foreach (ScheduleStudent scheduleStudent in schedule.ScheduleStudents)
                 {
-                    sql = string.Format("INSERT INTO schedule_students (id, biometric_id, schedule_id, is_present, exam_results_id, on_leave, remark) VALUES (@id, @biometric_id, @schedule_id, @is_present, @exam_results_id, @on_leave, @remark);");
+                    sql = "INSERT INTO schedule_students (id, biometric_id, schedule_id, is_present, exam_results_id, on_leave, remark) VALUES (@id, @biometric_id, @schedule_id, @is_present, @exam_results_id, @on_leave, @remark);";
 
                     command.Parameters.Clear();
                     command.Parameters.Add(new SQLiteParameter("id", scheduleStudent.Id));

@@ -21,7 +21,7 @@ namespace AttendProLite.Managers
             Setting setting = new Setting();
 
             // Reading
-            string sql = String.Format("SELECT * FROM Settings LIMIT 1;");
+            string sql = "SELECT * FROM Settings LIMIT 1;";
 
             // Disposed on every way out, a failed conversion included.
             using SQLiteConnection conn = new SQLiteConnection(connectionString);
@@ -69,7 +69,7 @@ namespace AttendProLite.Managers
             conn.Open();
 
             SQLiteCommand command = new SQLiteCommand(conn);
-            string sql = String.Format("UPDATE settings SET save_schedule_after= @saveScheduleAfter,auto_save_schedule= @AutoSaveSchedule, auto_clear_log=@AutoClearLog, branch_id= @BranchId , branch_name= @BranchName, auth_token=@AuthToken;");
+            string sql = "UPDATE settings SET save_schedule_after= @saveScheduleAfter,auto_save_schedule= @AutoSaveSchedule, auto_clear_log=@AutoClearLog, branch_id= @BranchId , branch_name= @BranchName, auth_token=@AuthToken;";
 
             command.Parameters.Add(new SQLiteParameter("saveScheduleAfter", setting.saveScheduleAfter));
             command.Parameters.Add(new SQLiteParameter("AutoSaveSchedule", Convert.ToInt32(setting.AutoSaveSchedule)));
