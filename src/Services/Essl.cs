@@ -109,7 +109,7 @@ namespace AttendProLite.Services{
                     person.BiometricId = int.Parse(sdwEnrollNumber);
                     people.Add(person);
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
                     invalidIds.Add(sdwEnrollNumber);
                     continue;
@@ -210,7 +210,7 @@ namespace AttendProLite.Services{
                     punch.PunchedAt = new DateTime(iYear, iMonth, iDay, iHour, iMinute, iSecond, DateTimeKind.Local);
                     punches.Add(punch);
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
                     invalidIds.Add(dwEnrollNumber);
                     continue;
